@@ -1,0 +1,7 @@
+/// <summary>
+/// Anything that can receive damage.
+/// </summary>
+public interface IDamageable
+{
+    void TakeDamage(float amount);
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace _Project.Scripts
+{
+    public class GameManager : MonoBehaviour
+    {
+
+        void Start()
+        {
+
+        }
+
+        void Update()
+        {
+
+        }
+    }
+
+}
