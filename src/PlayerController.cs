@@ -222,6 +222,8 @@ public class PlayerController : MonoBehaviour
     private void Shoot()
     {
         shootTimer = fireRate;
+        // Without automatic fire a held button gives one shot; the next press fires again.
+        if (!isAutomatic) isShootingInput = false;
 
         // Звук выстрела
         if (shootSound != null)
@@ -349,7 +351,8 @@ public class PlayerController : MonoBehaviour
         {
             // Применяем трение только если не нажата клавиша прыжка в этом или буферном кадре
             // Это гарантирует плавный отскок (Bunnyhop) без эффекта "резинового мяча"
-            if (jumpBufferTimer <= 0f)
+            // A jump taken this step has already cleared the buffer, so rising speed marks it.
+            if (jumpBufferTimer <= 0f && verticalVelocity <= 0f)
             {
                 ApplyGroundFriction();
             }

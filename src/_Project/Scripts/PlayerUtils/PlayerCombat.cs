@@ -40,8 +40,7 @@ namespace _Project.Scripts.PlayerUtils
             }
 
             // Input action state and direct mouse polling are combined; in semi-auto mode the
-            // mouse fires only on the press frame, but a held Attack action still fires at
-            // fireRate.
+            // mouse fires only on the press frame and a held Attack action fires once per press.
             if ((isShootingInput || (Mouse.current != null && (isAutomatic ? Mouse.current.leftButton.isPressed : Mouse.current.leftButton.wasPressedThisFrame))) && shootTimer <= 0f)
             {
                 Shoot();
@@ -53,6 +52,12 @@ namespace _Project.Scripts.PlayerUtils
             // The timer is reset before anything else, so at most one shot happens per fireRate
             // seconds, 0.12 s giving roughly 8 shots a second.
             shootTimer = fireRate;
+
+            // Without automatic fire a held button gives one shot; the next press fires again.
+            if (!isAutomatic)
+            {
+                isShootingInput = false;
+            }
 
             Player.Instance.Sound.PlayShoot();
 

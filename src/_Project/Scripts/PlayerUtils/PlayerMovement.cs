@@ -190,9 +190,10 @@ namespace _Project.Scripts.PlayerUtils
 
             if (IsGrounded)
             {
-                // While a jump is buffered, ground friction is skipped, so a jump taken on the
-                // landing step keeps its speed; this is what allows bunny hopping.
-                if (jumpBufferTimer <= 0f)
+                // While a jump is buffered or was just taken this step (rising), ground friction
+                // is skipped, so a jump taken on the landing step keeps its speed; this is what
+                // allows bunny hopping.
+                if (jumpBufferTimer <= 0f && verticalVelocity <= 0f)
                 {
                     ApplyGroundFriction();
                 }
