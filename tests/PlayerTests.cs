@@ -75,8 +75,10 @@ public class PlayerTests : SceneTest
         Assert.Equal(3f, Scene.Speed, 3);
         Assert.True(Scene.Crouching);
         Assert.Equal(1.05f, Scene.PlayerObject.GetComponent<CapsuleCollider>().height, 3);
+        Assert.InRange(Scene.Camera.localPosition.y, 0.75f, 0.85f);
         Run("300");
         Assert.Equal(2f, Scene.PlayerObject.GetComponent<CapsuleCollider>().height, 3);
+        Assert.Equal(1.6f, Scene.Camera.localPosition.y, 2);
         Assert.True(Scene.Grounded);
         Assert.Equal(0f, Position.y, 2);
     }
@@ -129,6 +131,7 @@ public class PlayerTests : SceneTest
         Assert.Equal(15f, GameScene.Get<float>(Scene.Movement ?? (object)Scene.LegacyRig, "slideCurrentSpeed"));
         Run("30 w shift ctrl");
         Assert.InRange(Scene.Speed, 9.6f, 14.9f);
+        Assert.InRange(Scene.Camera.localEulerAngles.z, 356f, 358f);
         Run("300 w shift ctrl");
         Assert.False(Scene.Sliding);
         Assert.True(Scene.Crouching);

@@ -47,12 +47,9 @@ namespace UnityEngine.InputSystem
         /// </summary>
         public bool wasPressedThisFrame { get; private set; }
 
-        public bool wasReleasedThisFrame { get; private set; }
-
         internal void Update()
         {
             wasPressedThisFrame = isPressed && !pressedLastFrame;
-            wasReleasedThisFrame = !isPressed && pressedLastFrame;
             pressedLastFrame = isPressed;
         }
     }
@@ -96,16 +93,10 @@ namespace UnityEngine.InputSystem
             }
         }
 
+        /// <summary>
+        /// A key by its control name, e.g. "space" or "leftShift".
+        /// </summary>
         public ButtonControl this[string key] => (ButtonControl)Controls["<Keyboard>/" + key];
-
-        public ButtonControl wKey => this["w"];
-        public ButtonControl aKey => this["a"];
-        public ButtonControl sKey => this["s"];
-        public ButtonControl dKey => this["d"];
-        public ButtonControl spaceKey => this["space"];
-        public ButtonControl leftShiftKey => this["leftShift"];
-        public ButtonControl leftCtrlKey => this["leftCtrl"];
-        public ButtonControl escapeKey => this["escape"];
     }
 
     public class Mouse : InputDevice
@@ -126,8 +117,6 @@ namespace UnityEngine.InputSystem
 
     public static class InputState
     {
-        public static void Change(AxisControl control, float value) => control.Value = value;
-
         public static void Change(ButtonControl control, bool pressed) => control.Value = pressed ? 1f : 0f;
 
         public static void Change(Vector2Control control, Vector2 value)
@@ -159,12 +148,6 @@ namespace UnityEngine.InputSystem
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
-
-        public InputAction AddBinding(string path)
-        {
-            bindings.Add(path);
-            return this;
-        }
 
         /// <summary>
         /// A 2D vector from four buttons (parts Up, Down, Left, Right), normalized.
@@ -273,8 +256,6 @@ namespace UnityEngine.InputSystem
             }
 
             public InputAction action { get; }
-
-            public T ReadValue<T>() where T : struct => action.ReadValue<T>();
         }
     }
 

@@ -32,47 +32,31 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name;
 
-        public static T Instantiate<T>(T original) where T : Object => Clone(original, null, null, null);
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             Clone(original, position, rotation, null);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             Clone(original, position, rotation, parent);
 
-        private static T Clone<T>(T original, Vector3? position, Quaternion? rotation, Transform parent) where T : Object
+        private static T Clone<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null) throw new ArgumentException("Instantiate takes a GameObject or a Component");
+            if (!(original is GameObject source)) throw new ArgumentException("Instantiate takes a GameObject");
 
-            var copies = new Dictionary<Object, Object>();
-            GameObject copy = CopyTree(source, copies);
+            GameObject copy = CopyTree(source);
             copy.name = source.name + "(Clone)";
             copy.transform.SetParent(parent, false);
-            if (position.HasValue) copy.transform.position = position.Value;
-            if (rotation.HasValue) copy.transform.rotation = rotation.Value;
-
-            // References that point inside the copied hierarchy are moved to their copies.
-            foreach (var pair in copies)
-            {
-                if (pair.Value is Component c && !(c is Transform))
-                {
-                    foreach (FieldInfo f in GameFields(c.GetType()))
-                    {
-                        if (f.GetValue(c) is Object o && copies.TryGetValue(o, out Object mapped)) f.SetValue(c, mapped);
-                    }
-                }
-            }
-
+            copy.transform.position = position;
+            copy.transform.rotation = rotation;
             copy.SetActiveInternal(source.activeSelf);
-            return original is GameObject ? (T)(Object)copy : (T)copies[original];
+            return (T)(Object)copy;
         }
 
-        private static GameObject CopyTree(GameObject source, Dictionary<Object, Object> copies)
+        /// <summary>
+        /// Copies the object, its components' own fields and its children, inactive.
+        /// </summary>
+        private static GameObject CopyTree(GameObject source)
         {
             var copy = new GameObject(source.name, false);
-            copies[source] = copy;
-            copies[source.transform] = copy.transform;
             copy.layer = source.layer;
             copy.tag = source.tag;
             copy.transform.localPosition = source.transform.localPosition;
@@ -85,11 +69,10 @@ namespace UnityEngine
                 foreach (FieldInfo f in GameFields(c.GetType())) f.SetValue(clone, f.GetValue(c));
                 if (c is Behaviour b) ((Behaviour)clone).EnabledSelf = b.enabled;
                 copy.Attach(clone);
-                copies[c] = clone;
             }
             foreach (Transform child in source.transform.Children)
             {
-                GameObject childCopy = CopyTree(child.gameObject, copies);
+                GameObject childCopy = CopyTree(child.gameObject);
                 childCopy.transform.SetParent(copy.transform, false);
                 childCopy.SetActiveInternal(child.gameObject.activeSelf);
             }
@@ -131,10 +114,6 @@ namespace UnityEngine
     {
         private readonly List<Component> components = new List<Component>();
         private bool activeSelfValue = true;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name) : this(name, true)
         {
