@@ -207,7 +207,8 @@ namespace UnityEngine
 
         private static float Degrees(double radians)
         {
-            float d = (float)(radians * 180.0 / Math.PI) % 360f;
+            // Adding zero turns a negative zero into zero.
+            float d = (float)(radians * 180.0 / Math.PI) % 360f + 0f;
             return d < 0f ? d + 360f : d;
         }
 
