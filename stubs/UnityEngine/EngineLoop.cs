@@ -56,7 +56,6 @@ namespace UnityEngine
         {
             FrameCount++;
             float frame = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
-            Time.unscaledDeltaTime = frame;
             Time.deltaTime = frame * Time.timeScale;
             Time.time += Time.deltaTime;
 
@@ -191,7 +190,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static float time { get; internal set; }
@@ -199,7 +197,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             deltaTime = 0f;
-            unscaledDeltaTime = 0f;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
             time = 0f;

@@ -12,7 +12,7 @@ namespace UnityEngine
 
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
@@ -33,11 +33,7 @@ namespace UnityEngine
             }
         }
 
-        internal virtual (Vector3 min, Vector3 max) WorldBounds()
-        {
-            Vector3 p = transform.position;
-            return (p, p);
-        }
+        internal abstract (Vector3 min, Vector3 max) WorldBounds();
     }
 
     public class BoxCollider : Collider
@@ -210,7 +206,7 @@ namespace UnityEngine
         /// </summary>
         internal static void Simulate(float dt)
         {
-            List<BoxCollider> boxes = Boxes().Where(b => !b.isTrigger).ToList();
+            var boxes = Boxes().Where(b => !b.isTrigger);
             foreach (Rigidbody body in EngineLoop.Components.OfType<Rigidbody>().Where(r => !r.destroyed && r.gameObject.activeInHierarchy).ToList())
             {
                 if (body.useGravity) body.linearVelocity += gravity * dt;
