@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -91,5 +92,9 @@ public class ScreenTests : SceneTest
         Assert.InRange(image.color.a, 0f, 0.01f);
         Run("450");
         Assert.InRange(image.color.a, 0.45f, 0.55f);
+
+        // With no fade time the loop still hands each frame back.
+        GameScene.Set(Scene.Fader, "TimeForChange", 0f);
+        Assert.True(Task.Run(() => Run("2")).Wait(5000));
     }
 }

@@ -61,12 +61,19 @@ namespace _Project.Scripts
                     image.color = Color.Lerp(Color.clear, prevColor, elapsedTime / TimeForChange);
                     yield return null;
                 }
-                coroutine = null;
-                // Cleared on each pass, so with isLooped set Update may start a second coroutine
-                // alongside this one.
-                isWorking = false;
 
+                // With no fade time neither loop yields, so the pass waits a frame and a looped
+                // run does not freeze the game.
+                if (TimeForChange <= 0f)
+                {
+                    yield return null;
+                }
             } while (isLooped);
+
+            // Cleared only when the run ends, so with isLooped set Update starts no second
+            // coroutine alongside this one.
+            coroutine = null;
+            isWorking = false;
         }
     }
 }
