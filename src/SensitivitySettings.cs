@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using TMPro;
 using System.Globalization;
 
-public class SensitivitySettingsk : MonoBehaviour
+public class SensitivitySettings : MonoBehaviour
 {
     [Header("UI элементы")]
     [SerializeField] private Slider sensSlider;
