@@ -17,11 +17,11 @@ namespace _Project.Scripts.LevelGenerating
         public readonly List<Renderer> WallRenderers = new();
 
         // Сетка 0.5 м
-        public Vector3 OriginMeters => new Vector3(Data.Position.x * 0.5f, 0, Data.Position.y * 0.5f);
+        public Vector3 OriginMeters => new Vector3(Data.Position.x * LevelGrid.Module, 0, Data.Position.y * LevelGrid.Module);
         /// <summary>
         /// Length runs along X and Width along Z. A 10 by 6 cell room is 5 by 3 meters.
         /// </summary>
-        public Vector3 SizeMeters => new Vector3(Data.Length * 0.5f, Height, Data.Width * 0.5f);
+        public Vector3 SizeMeters => new Vector3(Data.Length * LevelGrid.Module, Height, Data.Width * LevelGrid.Module);
         public Vector3 CenterMeters => OriginMeters + new Vector3(SizeMeters.x / 2f, 0, SizeMeters.z / 2f);
     }
 }

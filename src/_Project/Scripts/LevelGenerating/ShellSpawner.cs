@@ -78,10 +78,10 @@ namespace _Project.Scripts.LevelGenerating
         private void SpawnWall(RoomView view, WallRun run)
         {
             // Cells become meters. A 6 cell run is 3 m long and centered 1.5 m from its start.
-            float length = run.Length * 0.5f;
+            float length = run.Length * LevelGrid.Module;
             float halfH = wallHeight / 2f;
-            float sx = run.Start.x * 0.5f;
-            float sz = run.Start.y * 0.5f;
+            float sx = run.Start.x * LevelGrid.Module;
+            float sz = run.Start.y * LevelGrid.Module;
 
             Vector3 position;
             Quaternion rotation;

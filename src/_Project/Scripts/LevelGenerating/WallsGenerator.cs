@@ -87,7 +87,7 @@ namespace _Project.Scripts.LevelGenerating
             ReadSettings();
             var genFloor = Generate(0);
             Vector2 centerStart = genFloor.Start.Center;
-            Player.transform.position = new Vector3(centerStart.x / 2, 10, centerStart.y / 2);
+            Player.transform.position = new Vector3(centerStart.x / LevelGrid.PerMeter, 10, centerStart.y / LevelGrid.PerMeter);
         }
 
         void ReadSettings()
@@ -102,8 +102,8 @@ namespace _Project.Scripts.LevelGenerating
             _corrWid = LevelGrid.FromMeters(corridorWigth);
             // Margin and minimum start-to-lift distance are doubled the same way as tile sizes, so
             // they stay in tiles like the other values.
-            _margin = Mathf.RoundToInt(roomMargin * 2);
-            _minDist = _minDistanceStartLift * 2;
+            _margin = Mathf.RoundToInt(roomMargin * LevelGrid.PerMeter);
+            _minDist = _minDistanceStartLift * LevelGrid.PerMeter;
         }
 
         void OnValidate()
@@ -617,7 +617,7 @@ namespace _Project.Scripts.LevelGenerating
                 };
                 Vector3 p = LevelGrid.ToWorld(r.Center);
                 // Sizes are halved from tiles to world units, matching the player spawn scaling.
-                Gizmos.DrawWireCube(p, new Vector3(r.Length * 0.5f, 0.1f, r.Width * 0.5f));
+                Gizmos.DrawWireCube(p, new Vector3(r.Length * LevelGrid.Module, 0.1f, r.Width * LevelGrid.Module));
             }
             // стены — тонкие линии
             Gizmos.color = Color.black;
