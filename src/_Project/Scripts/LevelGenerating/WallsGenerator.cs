@@ -235,7 +235,7 @@ namespace _Project.Scripts.LevelGenerating
         }
 
         // Дверь по центру; при liftDoorAnyPosition — ещё все смещения от центра.
-        System.Collections.Generic.IEnumerable<int> LiftShifts(ExitsInRoomType dir)
+        IEnumerable<int> LiftShifts(ExitsInRoomType dir)
         {
             yield return 0;
             if (!liftDoorAnyPosition) yield break;
