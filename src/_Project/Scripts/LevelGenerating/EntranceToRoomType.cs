@@ -2,11 +2,11 @@ using UnityEngine;
 
 namespace _Project.Scripts.LevelGenerating
 {
+    /// <summary>
+    /// The side a room is entered from; Null marks the start room.
+    /// </summary>
     public enum EntranceToRoomType
     {
-        /// <summary>
-        /// The side a room is entered from; Null marks the start room.
-        /// </summary>
         XAxisP, ZAxisP, XAxisN, ZAxisN, Null
     }
 }

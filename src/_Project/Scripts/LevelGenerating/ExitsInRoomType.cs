@@ -2,11 +2,11 @@ using UnityEngine;
 
 namespace _Project.Scripts.LevelGenerating
 {
+    /// <summary>
+    /// A side of a room that leads out to a corridor.
+    /// </summary>
     public enum ExitsInRoomType
     {
-        /// <summary>
-        /// A side of a room that leads out to a corridor.
-        /// </summary>
         XAxisP, ZAxisP, XAxisN, ZAxisN, Null
     }
 }
