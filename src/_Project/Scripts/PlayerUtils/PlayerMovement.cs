@@ -258,8 +258,7 @@ namespace _Project.Scripts.PlayerUtils
             float distToBottom = (col.height * 0.5f) - checkRadius;
             Vector3 origin = transform.position + col.center - (Vector3.up * distToBottom) + (Vector3.up * 0.05f);
             
-            RaycastHit hit;
-            IsGrounded = Physics.SphereCast(origin, checkRadius, Vector3.down, out hit, groundCheckDistance + 0.05f, groundLayer, QueryTriggerInteraction.Ignore);
+            IsGrounded = Physics.SphereCast(origin, checkRadius, Vector3.down, out RaycastHit _, groundCheckDistance + 0.05f, groundLayer, QueryTriggerInteraction.Ignore);
 
             if (!wasGrounded && IsGrounded)
             {
