@@ -17,7 +17,7 @@ namespace _Project.Scripts.LevelGenerating
         public readonly List<Renderer> WallRenderers = new();
 
         // Сетка 0.5 м
-        public Vector3 OriginMeters => new Vector3(Data.Position.x * LevelGrid.Module, 0, Data.Position.y * LevelGrid.Module);
+        public Vector3 OriginMeters => LevelGrid.ToWorld(Data.Position);
         /// <summary>
         /// Length runs along X and Width along Z. A 10 by 6 cell room is 5 by 3 meters.
         /// </summary>

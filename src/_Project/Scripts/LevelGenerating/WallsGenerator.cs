@@ -87,7 +87,7 @@ namespace _Project.Scripts.LevelGenerating
             ReadSettings();
             var genFloor = Generate(0);
             Vector2 centerStart = genFloor.Start.Center;
-            Player.transform.position = new Vector3(centerStart.x / LevelGrid.PerMeter, 10, centerStart.y / LevelGrid.PerMeter);
+            Player.transform.position = LevelGrid.ToWorld(centerStart, 10);
         }
 
         void ReadSettings()
